@@ -16,7 +16,7 @@ public class Eraser : MonoBehaviour
 	/// Keeps the eraser upright and a camera width plus probe size behind the anchor, so objects
 	/// are destroyed only after they leave the trigger well off-screen.
 	/// </summary>
-	void LateFixedUpdate()
+	void FixedUpdate()
 	{
 		enabled = true;
 		transform.rotation = Quaternion.identity;

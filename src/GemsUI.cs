@@ -63,9 +63,9 @@ public class GemsUI : MonoBehaviour {
 
     if ( image != null ) {
       float i = Random.Range( colorRange.x, colorRange.y );
-      // Random.Range gives values like 230 to 255, but Color channels are 0 to 1, so any value of
-      // 1 or more renders as full white.
-      image.color = new Color( i, i, i, 1f );
+      // Random.Range gives values like 230 to 255 and Color channels are 0 to 1, so the value is
+      // scaled to the channel for a slight shade.
+      image.color = new Color( i / 255f, i / 255f, i / 255f, 1f );
     }
   } // eo awake
 

@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.Analytics;
-using Stores;
 
 /// <summary>
 /// Shop where gems buy power-ups. Magnet, energy and multiplier add quantityValue minutes to a

@@ -45,7 +45,7 @@ public class SoundManager : MonoBehaviour {
 	/// mixer 2 or a uiMixer sound uses the UI pool. A pitch of -4 or lower means random within
 	/// pitchRange. Unknown names do nothing.
 	/// </summary>
-	public void playSound(string soundName, int mixer, float pitch = -4f, float delay = 0f){
+	public void playSound(string soundName, int mixer = 0, float pitch = -4f, float delay = 0f){
 		SoundProperties getSound;
 		if(soundDic.TryGetValue(soundName, out getSound)){
 			AudioSource picked = null;

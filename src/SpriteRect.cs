@@ -124,7 +124,7 @@ public class SpriteRect : MonoBehaviour
     }
   }
 
-  void OnDestory()
+  void OnDestroy()
   {
     Pipeline.instance.spriteRectUpdater.batch.Remove(this);
   }

@@ -6,9 +6,11 @@ public class Water : MonoBehaviour
 	public float rotationsPerSecond = 1.0f;
 	public bool startRandomAngle = true;
 	private float angle;
+	private Vector3 startPosition;
 
 	void Awake()
 	{
+		startPosition = transform.localPosition;
 		if (startRandomAngle)
 			angle = Random.Range(0.0f, 360.0f);
 	}
@@ -17,8 +19,7 @@ public class Water : MonoBehaviour
 	{
 		angle = Util.clampAngle(angle + rotationsPerSecond * 360.0f * Time.deltaTime);
 		Vector2 direction = Util.angleToDirection(angle) * rotationRadius;
-		// The offset is added to world position but written to local position, so the result
-		// depends on the parent transform.
-		transform.localPosition = new Vector3(transform.position.x + direction.x, transform.position.y + direction.y, transform.localPosition.z);
+		// Circles the local position it started from.
+		transform.localPosition = new Vector3(startPosition.x + direction.x, startPosition.y + direction.y, transform.localPosition.z);
 	}
 }
