@@ -5,13 +5,11 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SocialPlatforms;
 using Xunit;
+using static Play;
 
 // One short test a job of the game (shared/JOBS.md), through the example's scene.
 public class JobTests
 {
-	static Pipeline p { get { return Pipeline.instance; } }
-	static Pipesession s { get { return Pipesession.instance; } }
-
 	[Fact]
 	public void startUpOpensTheMenuWithBothBannersAndPlaysMusic()
 	{
@@ -82,6 +80,9 @@ public class JobTests
 		Assert.True(first == null);
 		Assert.True(p.endlessMode.platforms.Max(pl => pl.transform.position.x) > end + 20);
 		Assert.Contains(p.endlessMode.platforms, pl => pl.type != Platform.PlatformType.Static);
+		// The scene places the water at (0, -1) in its background.
+		Water water = Host.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Water>()).First(w => w != null);
+		Assert.Equal(water.rotationRadius, Vector2.Distance(water.transform.localPosition, new Vector2(0, -1)), 3);
 	}
 
 	[Fact]
@@ -174,6 +175,9 @@ public class JobTests
 		int pack = p.gems.package1.quantityValue;
 		Assert.Equal(pack, (int)s.career.gems.Value);
 		Assert.Equal(1, Play.item(Inventory.ItemName.Anal_Purchases));
+		Play.wait(0.5f);
+		GemsUI gem = Host.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<GemsUI>()).First(g => g != null);
+		Assert.InRange(gem.image.color.r, 230 / 255f, 1f);
 		Play.wait(4);
 		Assert.Equal(pack, p.gems.gemsDisplayBalance);
 	}

@@ -4,13 +4,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
+using static Play;
 
 // The rules, branches and error paths that the jobs rest on.
 public class RuleTests
 {
-	static Pipeline p { get { return Pipeline.instance; } }
-	static Pipesession s { get { return Pipesession.instance; } }
-
 	[Fact]
 	public void candyRequirementGrowsWithTheLevelClampedToOneAndMaxLevel()
 	{
