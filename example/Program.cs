@@ -21,7 +21,7 @@ public static class Program
 			data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "endless-jumper");
 		Directory.CreateDirectory(data);
 		Commands.Start(data);
-		Console.WriteLine("data folder: " + data + "  (type commands; `help` lists them)");
+		Console.WriteLine("data folder: " + data + "\ncommands: " + Commands.Usage);
 		string line;
 		while (!Host.quit && (line = Console.ReadLine()) != null) Commands.Run(line);
 		if (Host.quit) Console.WriteLine("quit");
@@ -33,6 +33,7 @@ public static class Program
 public static class Commands
 {
 	public const string FlingButton = "Fling PC";
+	public const string Usage = "wait S, hold, release, key escape|space, click NAME, hover on|off, focus on|off, buttons, status";
 	static string lastScreens = "";
 
 	// A fresh world with the save folder set, the scene registered and loaded.
@@ -62,15 +63,15 @@ public static class Commands
 					if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0) { Say("wait takes seconds, e.g. wait 1.5"); break; }
 					wait(seconds);
 					break;
-				case "hold": Host.SetButton(FlingButton, true); Frame(); break;
-				case "release": Host.SetButton(FlingButton, false); Frame(); break;
+				case "hold": Host.SetButton(FlingButton, true); Host.Frame(); break;
+				case "release": Host.SetButton(FlingButton, false); Host.Frame(); break;
 				case "key":
 					KeyCode key;
 					if (arg == "escape") key = KeyCode.Escape;
 					else if (arg == "space") key = KeyCode.Space;
 					else { Say("key takes escape or space"); break; }
 					Host.SetKey(key, true);
-					Frame();
+					Host.Frame();
 					Host.SetKey(key, false);
 					break;
 				case "click": if (w.Length < 2) Say("click takes a button name (see `buttons`)"); else click(arg); break;
@@ -82,21 +83,9 @@ public static class Commands
 					if (arg != "on" && arg != "off") { Say("focus takes on or off"); break; }
 					Host.SendFocus(arg == "on");
 					break;
-				case "trace":
-					Say("player " + F(Pipeline.instance.player.transform.position.x) + "," + F(Pipeline.instance.player.transform.position.y));
-					foreach (Platform pl in Pipeline.instance.endlessMode.platforms) Say("platform " + F(pl.transform.position.x) + "," + F(pl.transform.position.y) + " size " + F(pl.boxCollider.size.x) + "x" + F(pl.boxCollider.size.y) + " " + pl.type);
-					foreach (GameObject go in Host.Objects) if (go.activeInHierarchy && go.GetComponent<PitHazard>() != null) Say("hazard " + F(go.transform.position.x) + "," + F(go.transform.position.y));
-					foreach (GameObject go in Host.Objects) if (go.activeInHierarchy && go.GetComponent<Goop>() != null) Say("candy " + F(go.transform.position.x) + "," + F(go.transform.position.y));
-					break;
-				case "fly":
-					for (int i = 0; i < 90; i++) { Frame(); if (i % 3 == 0) { var pp = Pipeline.instance.player; Say(i + ": " + F(pp.transform.position.x) + "," + F(pp.transform.position.y) + " g=" + pp.grounding.grounded + " e=" + Pipeline.instance.attributes.energy + " c=" + Pipeline.instance.attributes.candy+ " f=" + F(pp.flingJump.force)); } }
-					break;
 				case "buttons": Say("buttons: " + string.Join(" ", buttons())); break;
 				case "status": foreach (string s in status()) Say(s); break;
-				case "help":
-					Say("wait S | hold | release | key escape|space | click NAME | hover on|off | focus on|off | buttons | status");
-					break;
-				default: Say("unknown command: " + w[0] + " (try `help`)"); break;
+				default: Say("unknown command: " + w[0] + "; commands: " + Usage); break;
 			}
 		}
 		catch (Exception e)
@@ -110,12 +99,7 @@ public static class Commands
 	public static void wait(float seconds)
 	{
 		int frames = Mathf.RoundToInt(seconds * 60);
-		for (int i = 0; i < frames && !Host.quit; i++) Frame();
-	}
-
-	static void Frame()
-	{
-		Host.Frame();
+		for (int i = 0; i < frames && !Host.quit; i++) Host.Frame();
 	}
 
 	// Clicks the active button of that name (the newest if several): the UI click sound plays, then its onClick.

@@ -29,7 +29,7 @@ public static class Scene
 		p.spritesDefault = new Material(Shader.Find("Sprites/Default"));
 		p.pixelsPerUnit = 64;
 		p.textureBaseSize = 256;
-		Pipesession session = BuildSession();
+		BuildSession();
 
 		GameObject prefabHolder = new GameObject("Prefabs");
 		prefabHolder.SetActive(false);
@@ -68,13 +68,13 @@ public static class Scene
 		p.tutorialManager = Module<TutorialManager>("TutorialManager", modules);
 
 		BuildPlayer(p);
-		BuildUI(p, session);
+		BuildUI(p);
 		BuildLevel(p);
 	}
 
 	// ---------------------------------------------------------------- the session (kept across loads)
 
-	static Pipesession BuildSession()
+	static void BuildSession()
 	{
 		GameObject go = new GameObject("Session");
 		Pipesession s = go.AddComponent<Pipesession>();
@@ -86,8 +86,9 @@ public static class Scene
 		s.inventory = go.AddComponent<Inventory>();
 		s.inventory.items = InventoryItems();
 		s.offerManager = go.AddComponent<OfferManager>();
+		// Offers after a game over without a level-up: a forced ad every second one, the ad roulette every third.
 		s.offerManager.ad_roulette = new OfferManager.OfferProperties { offerMin = 3, minTime = 86400 };
-		s.offerManager.ad_force = new OfferManager.OfferProperties { offerMin = 4, minTime = 172800 };
+		s.offerManager.ad_force = new OfferManager.OfferProperties { offerMin = 2, minTime = 172800 };
 		s.ads = go.AddComponent<Ads>();
 		s.leaderboard = go.AddComponent<Leaderboard>();
 		s.achievements = go.AddComponent<AchievementManager>();
@@ -117,7 +118,6 @@ public static class Scene
 		s.loadingScreen.loadingIntroAnimation = Anim(screen, "Intro", 0.4f);
 		s.loadingScreen.loadingOutroAnimation = Anim(screen, "Outro", 0.4f);
 		s.loadingScreen.soundFadeTime = 0.5f;
-		return s;
 	}
 
 	static AchievementManager.AchievementProperties Achievement(string id)
@@ -319,7 +319,6 @@ public static class Scene
 		e.firstPlatformHeightRange = new Vector2(2, 3);
 
 		GameObject goop = Prefab("Candy");
-		goop.transform.localScale = Vector3.one;
 		CircleCollider2D goopCollider = goop.AddComponent<CircleCollider2D>();
 		goopCollider.isTrigger = true;
 		goopCollider.radius = 0.4f;
@@ -358,7 +357,9 @@ public static class Scene
 		eraser.AddComponent<Rigidbody2D>().isKinematic = true;
 		BoxCollider2D eraserBox = eraser.AddComponent<BoxCollider2D>();
 		eraserBox.isTrigger = true;
-		eraserBox.size = new Vector2(100, 400);
+		// 60 wide keeps its front edge behind the yeti even on the first physics step of a load, when the camera
+		// has not yet measured the world and the eraser sits 31 units further forward.
+		eraserBox.size = new Vector2(60, 400);
 		eraser.AddComponent<Eraser>().anchor = p.player.transform;
 	}
 
@@ -457,7 +458,7 @@ public static class Scene
 
 	// ---------------------------------------------------------------- the user interface
 
-	static void BuildUI(Pipeline p, Pipesession session)
+	static void BuildUI(Pipeline p)
 	{
 		UserInterfaceManager ui = p.uiManager;
 		GameObject canvas = UI("Canvas", null, 1280, 720);
@@ -670,10 +671,10 @@ public static class Scene
 		g.titleText = Txt("Title", store);
 		g.descriptionText = Txt("Description", store);
 		g.particles = store.gameObject.AddComponent<ParticleSystem>();
-		g.package1 = GemsPack(p, store, 1, 50, p.gems.purchaseGemsPackage1);
-		g.package2 = GemsPack(p, store, 2, 120, p.gems.purchaseGemsPackage2);
-		g.package3 = GemsPack(p, store, 3, 300, p.gems.purchaseGemsPackage3);
-		g.package4 = GemsPack(p, store, 4, 800, p.gems.purchaseGemsPackage4);
+		g.package1 = GemsPack(store, 1, 50, p.gems.purchaseGemsPackage1);
+		g.package2 = GemsPack(store, 2, 120, p.gems.purchaseGemsPackage2);
+		g.package3 = GemsPack(store, 3, 300, p.gems.purchaseGemsPackage3);
+		g.package4 = GemsPack(store, 4, 800, p.gems.purchaseGemsPackage4);
 		Btn("closeGems", store, p.gems.gemsStoreOutro);
 
 		g.bannerIntroAnimation = Anim(banner.gameObject, "Intro");
@@ -696,7 +697,7 @@ public static class Scene
 		g.gemEmitTime = 1;
 	}
 
-	static Gems.PackageProperties GemsPack(Pipeline p, Transform store, int n, int quantity, UnityAction buy)
+	static Gems.PackageProperties GemsPack(Transform store, int n, int quantity, UnityAction buy)
 	{
 		GameObject pack = UI("Pack" + n, store, 200, 100);
 		return new Gems.PackageProperties {
@@ -963,7 +964,7 @@ public static class Scene
 		return go;
 	}
 
-	// A UI parent object: inactive at start, with its own animator.
+	// A UI parent object (screen, store, banner, pop-up, tutorial): inactive at start.
 	static GameObject Screen(string name, Transform canvas)
 	{
 		GameObject go = UI(name, canvas, 1280, 720);

@@ -150,6 +150,7 @@ public class Roulette : MonoBehaviour
 							{
 								queuedSpins--;
 								setupRoulette();
+								readyToSpin = true;
 							}
 							else
 							{

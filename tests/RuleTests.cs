@@ -143,6 +143,22 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void aSpinQueuedWhileTheWheelIsOpenCanBeSpunAfterTheAward()
+	{
+		Play.start();
+		p.roulette.intro();
+		Play.wait(1);
+		p.roulette.intro();
+		Play.click("spin");
+		Play.wait(15);
+		Play.click("claim");
+		Play.wait(1);
+		Assert.True(Play.on(p.uiManager.rouletteUI));
+		Play.click("spin");
+		Assert.Equal(p.roulette.initialSpinVelocity * p.roulette.velocityScalar, p.roulette.spinVelocity);
+	}
+
+	[Fact]
 	public void aSaveWithoutItsHashOrWithAWrongOneIsRefused()
 	{
 		string folder = Play.start();
