@@ -316,5 +316,10 @@ public class JobTests
 		Assert.NotSame(original, copy);
 		Assert.Equal(TextureFormat.RGBA32, copy.format);
 		Assert.Same(copy, textures.setupTexture(original));
+		Sprite sprite = Sprite.Create(original, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100);
+		sprite.name = original.name;
+		Sprite spriteCopy = textures.setupSprite(sprite);
+		Assert.Same(copy, spriteCopy.texture);
+		Assert.Same(spriteCopy, textures.setupSprite(sprite));
 	}
 }
