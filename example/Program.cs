@@ -237,6 +237,11 @@ public static class Commands
 		lines.Add("song: " + (music.isPlaying && music.clip != null
 			? music.clip.name + " at " + F(music.time) + " s, volume " + F(music.volume)
 			: "none" + (music.clip != null ? " (next: " + music.clip.name + ")" : "")));
+		List<string> sounds = new List<string>();
+		foreach (var (pool, sources) in new[] { ("effects", p.soundManager.audioSources_soundEffects), ("UI", p.soundManager.audioSources_UI) })
+			foreach (AudioSource source in sources)
+				if (source.isPlaying && source.clip != null) sounds.Add(source.clip.name + " (" + pool + ", pitch " + F(source.pitch) + ")");
+		lines.Add("sounds: " + (sounds.Count > 0 ? string.Join(", ", sounds) : "-"));
 		return lines;
 	}
 

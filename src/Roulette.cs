@@ -151,6 +151,7 @@ public class Roulette : MonoBehaviour
 								queuedSpins--;
 								setupRoulette();
 								readyToSpin = true;
+								cursorObject.SetActive(true);
 							}
 							else
 							{

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Each frame lays out every registered SpriteRect's renderer rect in its container, by its scale
-/// type.
+/// Each frame hands every registered SpriteRect's current sprite to its renderer and lays out the
+/// renderer rect in its container, by its scale type.
 /// </summary>
 public class SpriteRectUpdater : MonoBehaviour
 {
@@ -17,6 +17,8 @@ public class SpriteRectUpdater : MonoBehaviour
 			{
 				continue;
 			}
+			if (spriteRect.image != null) spriteRect.image.sprite = spriteRect.sprite;
+			if (spriteRect.spriteRenderer != null) spriteRect.spriteRenderer.sprite = spriteRect.sprite;
 			Vector2 spriteSize = new Vector2(spriteRect.sprite.rect.width, spriteRect.sprite.rect.height);
 			Vector2 containerSize = spriteRect.containerRect != null ? spriteRect.containerRect.rect.size : spriteSize;
 			switch (spriteRect.scaleType)

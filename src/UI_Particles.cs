@@ -32,7 +32,7 @@ public class UI_Particles : MonoBehaviour
 		{
 			delta -= interval;
 			queued--;
-			GameObject gem = Instantiate(gemPrefab, transform.position, Quaternion.identity) as GameObject;
+			GameObject gem = Instantiate(gemPrefab, Vector3.zero, Quaternion.identity) as GameObject;
 			gem.transform.SetParent(transform, false);
 			gem.GetComponent<GemsUI>().target = target;
 		}

@@ -82,14 +82,18 @@ public class JobTests
 		Assert.Contains(p.endlessMode.platforms, pl => pl.type != Platform.PlatformType.Static);
 		// The scene places the water at (0, -1) in its background.
 		Water water = Host.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Water>()).First(w => w != null);
-		Assert.Equal(water.rotationRadius, Vector2.Distance(water.transform.localPosition, new Vector2(0, -1)), 3);
+		Vector3 at = water.transform.localPosition;
+		Assert.Equal(water.rotationRadius, Math.Sqrt(at.x * at.x + (at.y + 1) * (at.y + 1)), 3);
 	}
 
 	[Fact]
 	public void candyInReachGivesEnergyThenScoreAndTheGoalMessage()
 	{
 		Play.start();
+		s.inventory.get(Inventory.ItemName.ExtraEnergy)._date = TimeSpan.FromMinutes(5);
 		Play.run();
+		// The energy booster's three segments: the third shows its right-end sprite.
+		Assert.Same(p.gameOverlay.rightEmptySprite, p.gameOverlay.emptySegment3.image.sprite);
 		p.attributes.energy = 0;
 		int goal = p.leveling.candyRequirement(1);
 		for (int i = 0; i < goal; i++)
@@ -169,6 +173,7 @@ public class JobTests
 		Play.start();
 		Play.click("gemsStore");
 		Play.wait(1);
+		p.gems.gemEmitter.transform.position = new Vector3(100, 50, 0);
 		Assert.True(Play.click("pack1"));
 		Assert.Equal(0, (int)s.career.gems.Value);
 		UnityPurchasing.CompletePurchase("gemsPack1");
@@ -178,6 +183,8 @@ public class JobTests
 		Play.wait(0.5f);
 		GemsUI gem = Host.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<GemsUI>()).First(g => g != null);
 		Assert.InRange(gem.image.color.r, 230 / 255f, 1f);
+		// It started on the emitter and only jitters a little while it scales up.
+		Assert.True(Math.Abs(gem.startPos.x) < 5 && Math.Abs(gem.startPos.y) < 5);
 		Play.wait(4);
 		Assert.Equal(pack, p.gems.gemsDisplayBalance);
 	}
@@ -231,15 +238,18 @@ public class JobTests
 	}
 
 	[Fact]
-	public void theAdRoulettePromoPlaysTheAdThenOpensTheRoulette()
+	public void aLevelUpOffersTheAdRouletteWhichOpensTheRouletteWhenTheAdFinished()
 	{
 		Play.start();
-		bool opened = false;
-		p.promotionsManager.promote("ad_roulette", (PromoObject promo) => { opened = true; p.roulette.intro(); });
-		Play.wait(1);
+		Play.run();
+		p.attributes.candy = p.leveling.candyRequirement(1);
+		Play.die();
+		Play.click("tutorialOk");
+		Play.wait(2);
+		Assert.True(p.promotionsManager.inUI);
+		Assert.False(Play.on(p.uiManager.rouletteUI));
 		Play.click("a");
 		Play.wait(1);
-		Assert.True(opened);
 		Assert.True(Play.on(p.uiManager.rouletteUI));
 		Assert.False(p.promotionsManager.inUI);
 	}

@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Starts each test from the stand-in's fresh world with a save folder of its own, through the example's own builder.
 static class Play

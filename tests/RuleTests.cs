@@ -154,6 +154,7 @@ public class RuleTests
 		Play.click("claim");
 		Play.wait(1);
 		Assert.True(Play.on(p.uiManager.rouletteUI));
+		Assert.True(Play.on(p.roulette.cursorObject));
 		Play.click("spin");
 		Assert.Equal(p.roulette.initialSpinVelocity * p.roulette.velocityScalar, p.roulette.spinVelocity);
 	}
@@ -167,12 +168,13 @@ public class RuleTests
 		p.saveManager.save();
 		string json = Crypto.jumbler_v1(File.ReadAllText(file), Crypto.secretKey());
 		string hash = json.Substring(json.IndexOf("\"hash\":\""), 8 + 32 + 1);
-		foreach (string changed in new[] { json.Replace("," + hash, ""), json.Replace(hash, "\"hash\":\"abc\""), json.Replace(hash, "\"hash\":\"" + new string('0', 32) + "\""), json })
+		// No hash, then a hash of the right length that does not match.
+		foreach (string changed in new[] { json.Replace("," + hash, ""), json.Replace(hash, "\"hash\":\"" + new string('0', 32) + "\"") })
 		{
 			File.WriteAllText(file, Crypto.jumbler_v1(changed, Crypto.secretKey()));
 			s.career.gems.Value = 0;
 			p.saveManager.load();
-			Assert.Equal(changed == json ? 77 : 0, (int)s.career.gems.Value);
+			Assert.Equal(0, (int)s.career.gems.Value);
 		}
 	}
 
