@@ -22,8 +22,6 @@ namespace UnityEngine
 		[Serializable]
 		internal class State
 		{
-			public string fullPath;
-			public string trigger;
 			public float length;
 			public int hash;
 			public int triggerHash;
@@ -39,7 +37,7 @@ namespace UnityEngine
 		// Host setup: a state, the trigger that enters it and its length.
 		public void AddState(string fullPath, string trigger, float length)
 		{
-			states.Add(new State { fullPath = fullPath, trigger = trigger, length = length, hash = StringToHash(fullPath), triggerHash = StringToHash(trigger) });
+			states.Add(new State { length = length, hash = StringToHash(fullPath), triggerHash = StringToHash(trigger) });
 		}
 
 		// A stable hash of the text (FNV-1a).

@@ -60,7 +60,6 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) { floats[Shader.PropertyToID(name)] = value; }
 		public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 
 		public float GetFloat(int nameID)
 		{

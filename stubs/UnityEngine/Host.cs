@@ -76,12 +76,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Run(float seconds)
-		{
-			int frames = (int)Math.Round(seconds / FrameTime);
-			for (int i = 0; i < frames; i++) Frame();
-		}
-
 		// A fresh world: every object dropped (kept ones too, each woken behaviour gets OnDestroy), time 0,
 		// timeScale 1, input cleared, quit cleared, builder cleared, Random seeded again.
 		public static void Reset()
@@ -188,7 +182,7 @@ namespace UnityEngine
 			return rt;
 		}
 
-		internal static Object Instantiate(Object original, bool placed, Vector3 position, Quaternion rotation)
+		internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject;
@@ -200,8 +194,8 @@ namespace UnityEngine
 			GameObject root = CloneTree(source, null, map, sources);
 			root.objectName = source.objectName + "(Clone)";
 			foreach (Component s in sources) Serializer.CopyFields(s, map[s], map, 0);
-			root.tf.m_LocalPosition = placed ? position : source.tf.position;
-			root.tf.m_LocalRotation = placed ? rotation : source.tf.rotation;
+			root.tf.m_LocalPosition = position;
+			root.tf.m_LocalRotation = rotation;
 			foreach (Component s in sources)
 			{
 				Component c = (Component)map[s];

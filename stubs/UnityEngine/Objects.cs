@@ -38,14 +38,9 @@ namespace UnityEngine
 
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Host.Instantiate(original, false, Vector3.zero, Quaternion.identity);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return (T)Host.Instantiate(original, true, position, rotation);
+			return (T)Host.Instantiate(original, position, rotation);
 		}
 
 		// At the end of the frame.
@@ -64,8 +59,6 @@ namespace UnityEngine
 		}
 
 		internal Object CloneAsset() { Object copy = (Object)MemberwiseClone(); copy.destroyed = false; return copy; }
-
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 	}
 
 	public sealed class GameObject : Object
@@ -92,7 +85,6 @@ namespace UnityEngine
 		public Transform transform { get { return tf; } }
 		public GameObject gameObject { get { return this; } }
 		public int layer { get { return m_Layer; } set { m_Layer = value; } }
-		public bool activeSelf { get { return active; } }
 
 		public bool activeInHierarchy
 		{
@@ -133,17 +125,6 @@ namespace UnityEngine
 		public Transform transform { get { return (object)go == null ? null : go.tf; } }
 
 		public T GetComponent<T>() { return (object)go == null ? default(T) : go.GetComponent<T>(); }
-
-		// The first component of the type on this object or a parent.
-		internal T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; (object)t != null; t = t.parentT)
-			{
-				T found = t.go.GetComponent<T>();
-				if (found != null) return found;
-			}
-			return default(T);
-		}
 
 		// Engine-side reactions when the component starts or stops running (sound stops, animator resets...).
 		internal virtual void OnEngineEnable() { }

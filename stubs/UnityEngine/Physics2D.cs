@@ -13,8 +13,6 @@ namespace UnityEngine
 	{
 		private int mask;
 
-		public int value { get { return mask; } set { mask = value; } }
-
 		public static implicit operator int(LayerMask layerMask) { return layerMask.mask; }
 
 		public static implicit operator LayerMask(int value) { LayerMask layerMask; layerMask.mask = value; return layerMask; }
@@ -105,8 +103,6 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 
-		internal float worldRadius { get { return ex; } }
-
 		internal override void UpdateShape()
 		{
 			UpdateCentre();
@@ -136,7 +132,6 @@ namespace UnityEngine
 
 		// The other side of the contact.
 		public GameObject gameObject { get { return other.gameObject; } }
-		public Collider2D collider { get { return other; } }
 	}
 
 	public static class Physics2D
@@ -146,7 +141,6 @@ namespace UnityEngine
 		public static Vector2 gravity
 		{
 			get { return currentGravity; }
-			set { currentGravity = value; }
 		}
 
 		// Touching within this distance still counts as a contact, so a body resting on a box stays in contact.

@@ -18,7 +18,6 @@ namespace UnityEngine.Purchasing
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args);
 	}

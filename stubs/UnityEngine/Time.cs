@@ -21,9 +21,9 @@ namespace UnityEngine
 		// Inside FixedUpdate (and physics) this is fixedDeltaTime.
 		public static float deltaTime { get { return inFixed ? fixedStep : frameDeltaTime; } }
 		public static float unscaledDeltaTime { get { return frameUnscaledDeltaTime; } }
-		public static float fixedDeltaTime { get { return fixedStep; } set { fixedStep = Math.Max(0.0001f, value); } }
+		public static float fixedDeltaTime { get { return fixedStep; } }
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
-		public static float maximumDeltaTime { get { return maximumDelta; } set { maximumDelta = value; } }
+		public static float maximumDeltaTime { get { return maximumDelta; } }
 		public static float realtimeSinceStartup { get { return (float)realTimeD; } }
 
 		internal static void BeginFrame(float unscaled)

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parentT; }
-			set { SetParent(value, true); }
 		}
 
 		internal Transform root
