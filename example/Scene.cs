@@ -337,8 +337,9 @@ public static class Scene
 			collapsiblePlatformPrefab = PlatformPrefab("CollapsiblePlatform", true),
 			pitHazardPrefab = PitHazardPrefab(), sound_bottomScreen = "fall", preLoadSprites = new Sprite[0] } };
 
-		// The first chunk is the easy start (normal platforms at level 1, where the level settings allow no others); the last repeats. A platform and its gap
-		// add up to about one full fling, so a full fling from where the yeti lands crosses the gap through its candy.
+		// The first chunk is the easy start (normal platforms at level 1, where the level settings allow no others); the
+		// last repeats. A platform and its gap add up to about one full fling, so a full fling from where the yeti lands
+		// crosses the gap through its candy.
 		e.progressionChunks = new[] {
 			Chunk(6, 100, 20, 20, 25, new Vector2(6, 7), new Vector2(3, 4), new Vector2(2, 2.8f)),
 			Chunk(8, 60, 25, 25, 30, new Vector2(5, 6.5f), new Vector2(3, 3.5f), new Vector2(1.5f, 3)),
