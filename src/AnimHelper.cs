@@ -150,6 +150,7 @@ public class AnimHelper
 		{
 			finishRoutine();
 			monoBlock.skipRoutine();
+			finishRoutine = null;
 		}
 	}
 	
@@ -247,7 +248,8 @@ public class AnimHelper
 		monoBlock.myComponent = monoBlock;
 		monoBlock.animator = animator;
 		monoBlock.animStatus = Status;
-		monoBlock.routine = routine;
+		// Once the block has run the routine, End() must not run it again.
+		monoBlock.routine = delegate { if (finishRoutine == routine) finishRoutine = null; routine(); };
 		monoBlock.clear = ClearFinished;
 		monoBlock.startWait();
 	}

@@ -78,7 +78,7 @@ public class Attributes : MonoBehaviour
 	{
 		if (!inputManager.inUI)
 		{
-			TimeSpan ts = new TimeSpan(0,0,0,0,(int)(1000 * Time.deltaTime));
+			TimeSpan ts = new TimeSpan((long)(TimeSpan.TicksPerSecond * Time.deltaTime));
 			
 			if (inventory.get(Inventory.ItemName.SuperMagnet)._date > magnetTimeSpan)
 			{

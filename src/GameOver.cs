@@ -216,6 +216,10 @@ public class GameOver : UnityEngine.MonoBehaviour
 					allowedToSkip = true;
 				});
 			}
+			else
+			{
+				allowedToSkip = true;
+			}
 		}
 		else
 		{
@@ -246,7 +250,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 				});
 			});
 		}
-		else
+		else if (promoRoulette)
 		{
 			allowedToSkip = true;
 		}

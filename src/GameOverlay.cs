@@ -100,6 +100,7 @@ public class GameOverlay : MonoBehaviour
 	private float scoreOffsetPitchIncreaseDelta;
 	private float scorePitchCurrent;
 	private bool goalReached;
+	private int guiFrame = -1;
 
 	private void Awake ()
 	{
@@ -158,6 +159,10 @@ public class GameOverlay : MonoBehaviour
 		if (!overlayObject.activeInHierarchy) {
 			return;
 		}
+		// OnGUI runs several times a frame (layout, repaint and input events), so the fill, drain
+		// and blink timers advance on the first call of each frame only.
+		float guiDeltaTime = Time.frameCount != guiFrame ? Time.deltaTime : 0;
+		guiFrame = Time.frameCount;
 
 		scoreText.text = attributes.candy.ToString("n0") + " / " + cacheLevelsRequirement.ToString("n0");
 
@@ -209,7 +214,7 @@ public class GameOverlay : MonoBehaviour
 			}
 
 			if (filling && fillDelta < fillTime) {
-				fillDelta += Time.deltaTime;
+				fillDelta += guiDeltaTime;
 				float delta = Mathf.SmoothStep(0, 1, fillDelta / fillTime);
 				// Filling animates the segment with the same number as the new energy value, and
 				// every segment below it is held at maxFillAmount.
@@ -238,7 +243,7 @@ public class GameOverlay : MonoBehaviour
 					fullSegment4.fillAmount = Mathf.Lerp(minFillAmount, maxFillAmount, delta);
 				}
 			} else if (!filling && drainDelta < drainTime) {
-				drainDelta += Time.deltaTime;
+				drainDelta += guiDeltaTime;
 				float delta = Mathf.SmoothStep(1, 0, drainDelta / drainTime);
 				// Draining animates the segment just above the new energy value, which is the one
 				// that was lost: at energy 0 it is segment 1.
@@ -267,7 +272,7 @@ public class GameOverlay : MonoBehaviour
 			}
 		}
 
-		blinkDelta += Time.deltaTime;
+		blinkDelta += guiDeltaTime;
 		if (blinkDelta >= blinkTime) {
 			blinkIn = !blinkIn;
 			blinkDelta = 0;

@@ -91,6 +91,8 @@ public class Gems : MonoBehaviour
 				float deltaUnscaledTime = Time.realtimeSinceStartup - (float)unscaledTimeTick;
 				unscaledTimeTick = Time.realtimeSinceStartup;
 				particles.Simulate(deltaUnscaledTime, true, false);
+			} else {
+				unscaledTimeTick = Time.realtimeSinceStartup;
 			}
 			// Emission turns off while the power-ups store is open and emitting, so the two
 			// effects do not overlap.

@@ -42,12 +42,13 @@ public class Leaderboard : MonoBehaviour {
 
 	public void openLeaderboards() {
 		if (!Social.Active.localUser.authenticated) {
+			// Sign-in may finish later, so the boards open from its callback.
 			Social.Active.localUser.Authenticate ((bool success) => {
-				return;
+				if (success) {
+					Social.Active.ShowLeaderboardUI ();
+				}
 			});
-			if (!Social.Active.localUser.authenticated) {
-				return;	
-			}
+			return;
 		}
 		Social.Active.ShowLeaderboardUI ();
 	}

@@ -56,14 +56,17 @@ public class LoadingScreen : MonoBehaviour
             }
 
             // The callback fires only when the fade time has passed and the animation has reported
-            // finished. The state is cleared after the call, so it fires once.
+            // finished. The state is cleared before the call, so it fires once and a callback that
+            // starts the next intro or outro keeps that one's state.
             if (soundFadeDelta >= soundFadeTime && animFinished)
             {
-                loadFinishCallback();
+                System.Action callback = loadFinishCallback;
 
                 animFinished      = false;
                 soundFadeDelta = 0.0f;
                 loadFinishCallback  = null;
+
+                callback();
             }
         }
 

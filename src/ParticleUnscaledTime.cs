@@ -19,5 +19,8 @@ public class ParticleUnscaledTime : MonoBehaviour {
             unscaledTimeTick = Time.realtimeSinceStartup;
             particles.Simulate(simulateTime, true, false);
         }
+        else {
+            unscaledTimeTick = Time.realtimeSinceStartup;
+        }
     }
 }

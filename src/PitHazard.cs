@@ -75,6 +75,12 @@ public class PitHazard : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		// The private copy goes with the hazard.
+		Destroy( material );
+	}
+
 	void FixedUpdate()
 	{
 		if( Pipeline.instance.player.attributes.dead )

@@ -162,6 +162,9 @@ public class PowerUps : MonoBehaviour
                 unscaledTimeTick = Time.realtimeSinceStartup;
                 particles.Simulate(simulateTime, true, false);
             }
+            else {
+                unscaledTimeTick = Time.realtimeSinceStartup;
+            }
 
             // Emission is turned off while the gems store is open on top of this one.
             particles.enableEmission = !uiManager.gemsStoreUI.activeInHierarchy;

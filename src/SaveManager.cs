@@ -70,6 +70,8 @@ public class SaveManager : MonoBehaviour {
 			FileStream stream = File.Open(Application.persistentDataPath + "/" + localSaveFileName, FileMode.Open);
             StreamReader reader = new StreamReader(stream);
 			string decryptedSave = reader.ReadToEnd();
+			reader.Close();
+			stream.Close();
 			if(decryptedSave.Length > 0){
 				if(encrpyt){
 					decryptedSave = Crypto.jumbler_v1(decryptedSave, Crypto.secretKey());
@@ -112,8 +114,6 @@ public class SaveManager : MonoBehaviour {
 					Debug.LogError("Corrupted save file!");
 				}
 			}
-			reader.Close();
-			stream.Close();
         }
 	}
 

@@ -175,7 +175,7 @@ public class UserInterfaceManager : MonoBehaviour
 	{
 		if (!inputManager.inUI)
 		{
-			gameTimeSpan += new TimeSpan(0,0,0,0,(int)(1000 * Time.deltaTime));
+			gameTimeSpan += new TimeSpan((long)(TimeSpan.TicksPerSecond * Time.deltaTime));
 		}
 		
 		 Vector2 newScreenResolution = new Vector2(   (float)gameCamera.pixelWidth ,    (float)gameCamera.pixelHeight);

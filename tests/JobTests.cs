@@ -94,6 +94,10 @@ public class JobTests
 		Play.run();
 		// The energy booster's three segments: the third shows its right-end sprite.
 		Assert.Same(p.gameOverlay.rightEmptySprite, p.gameOverlay.emptySegment3.image.sprite);
+		// A destroyed sprite rect leaves the updater's batch.
+		UnityEngine.Object.Destroy(p.gameOverlay.emptySegment3.gameObject);
+		Play.wait(0.1f);
+		Assert.DoesNotContain(p.gameOverlay.emptySegment3, p.spriteRectUpdater.batch);
 		p.attributes.energy = 0;
 		int goal = p.leveling.candyRequirement(1);
 		for (int i = 0; i < goal; i++)
@@ -125,6 +129,10 @@ public class JobTests
 	{
 		string folder = Play.start();
 		Play.run();
+		TimeSpan played = p.uiManager.gameTimeSpan;
+		Play.wait(1);
+		// A second of play adds a second to the game time that the stats keep.
+		Assert.Equal(1, (p.uiManager.gameTimeSpan - played).TotalSeconds, 2);
 		p.attributes.candy = p.leveling.candyRequirement(1);
 		Play.die();
 		Assert.Equal(2, (int)s.career.level.Value);

@@ -203,13 +203,17 @@ public class RuleTests
 		AnimHelper other = new AnimHelper { animator = animator, stateName = "Show", triggerName = "show", endStateName = "Hide" };
 		show.Initialize(go);
 		other.Initialize(go);
-		bool finished = false, otherFinished = false;
+		int finished = 0;
+		bool otherFinished = false;
 		show.Trigger();
-		show.FinishCallback(() => finished = true);
+		show.FinishCallback(() => finished++);
 		Play.wait(0.3f);
-		Assert.False(finished);
+		Assert.Equal(0, finished);
 		Play.wait(0.4f);
-		Assert.True(finished);
+		Assert.Equal(1, finished);
+		// Ending a finished animation does not call back again.
+		show.End();
+		Assert.Equal(1, finished);
 
 		other.Trigger();
 		other.FinishCallback(() => otherFinished = true);
@@ -236,6 +240,13 @@ public class RuleTests
 		Play.wait(0.2f);
 		Assert.False(done);
 		Play.wait(0.5f);
+		Assert.True(done);
+		Assert.False(loading.loadingscreenObject.activeInHierarchy);
+
+		// An intro whose callback starts the outro: the outro still ends and hides the screen.
+		done = false;
+		loading.loadingIntro(() => loading.loadingOutro(() => done = true));
+		Play.wait(2);
 		Assert.True(done);
 		Assert.False(loading.loadingscreenObject.activeInHierarchy);
 	}
@@ -285,11 +296,14 @@ public class RuleTests
 	{
 		Play.start();
 		Play.run();
+		Play.wait(1);
 		p.attributes.energy = 0;
 		Play.wait(0.2f);
 		Assert.False(p.attributes.dead);
 		Play.wait(1);
 		Assert.True(p.attributes.dead);
+		// The energy bar drains over drainTime (3 s), so after 1.2 s it is still about two thirds full.
+		Assert.InRange(p.gameOverlay.fullSegment1Energy.fillAmount, 0.6f, 0.7f);
 		Assert.True(p.attributes.diedFromEnergy);
 		Assert.True(Play.on(p.tutorialManager.energyRules.UI_Object));
 		Assert.Equal(p.language.instance.gameOver.energy, p.gameOver.gameOverDescription);

@@ -2,8 +2,8 @@
 // objects, wakes them, runs the frame loop, sends the messages, destroys objects and loads the scene again.
 //
 // A frame (1/60 s of unscaled time): FixedUpdate steps at Time.fixedDeltaTime in scaled time, each followed by the
-// physics step; then pending Starts, Update, the animators and audio sources advance, LateUpdate, OnGUI; at the end
-// the pending and due Destroys, then a pending scene load.
+// physics step; then pending Starts, Update, the animators and audio sources advance, LateUpdate, OnGUI twice (as the
+// engine's layout and repaint events); at the end the pending and due Destroys, then a pending scene load.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -64,6 +64,7 @@ namespace UnityEngine
 			Broadcast("Update");
 			AdvanceEngine(Time.unscaledDeltaTime);
 			Broadcast("LateUpdate");
+			Broadcast("OnGUI");
 			Broadcast("OnGUI");
 			Input.EndFrame();
 			ProcessDestroys();

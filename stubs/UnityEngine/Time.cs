@@ -25,9 +25,11 @@ namespace UnityEngine
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 		public static float maximumDeltaTime { get { return maximumDelta; } }
 		public static float realtimeSinceStartup { get { return (float)realTimeD; } }
+		public static int frameCount { get; private set; }
 
 		internal static void BeginFrame(float unscaled)
 		{
+			frameCount++;
 			frameUnscaledDeltaTime = unscaled;
 			realTimeD += unscaled;
 			frameDeltaTime = Math.Min(unscaled, maximumDelta) * scale;
@@ -41,6 +43,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			timeD = fixedTimeD = realTimeD = 0;
+			frameCount = 0;
 			inFixed = false;
 			frameDeltaTime = frameUnscaledDeltaTime = 0f;
 			fixedStep = DefaultFixedDeltaTime;
