@@ -120,6 +120,7 @@ public class Gems : MonoBehaviour
 			return;
 		}
 		storeObject.SetActive(true);
+		unscaledTimeTick = Time.realtimeSinceStartup;
 		storeIntroAnimation.Trigger();
 		// Purchases only go through after the intro animation ends, which stops taps while the
 		// store is still sliding in.

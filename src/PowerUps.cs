@@ -184,6 +184,7 @@ public class PowerUps : MonoBehaviour
         }
 
         storeObject.SetActive(true);
+        unscaledTimeTick = Time.realtimeSinceStartup;
         storeIntroAnimation.Trigger();
         storeIntroAnimation.FinishCallback(delegate { readyForPurchase = true; });
 
