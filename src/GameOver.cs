@@ -47,8 +47,6 @@ public class GameOver : UnityEngine.MonoBehaviour
 	bool levelUpDone = false;
 	[System.NonSerialized]
 	public string gameOverDescription;
-	static System.Action<bool> lg;
-	static System.Action<bool> lh;
 	
 	void Awake()
 	{

@@ -11,7 +11,6 @@ public class Leaderboard : MonoBehaviour {
 	private string highLevelLeaderboard = string.Empty;
 	private static ILeaderboard m_leaderboard_HighScore = null;
 	private static ILeaderboard m_leaderboard_HighLevel = null;
-	private static System.Action<bool> lx;
 
 	// Use this for initialization
 	void Start () {
