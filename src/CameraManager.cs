@@ -74,9 +74,9 @@ public class CameraManager : MonoBehaviour
 		float followPlayerYRange = focusPlayerYOffset;
 		// yBottomAnchor is derived from the anchor before the player follow is applied, so the
 		// bottom-screen line ignores vertical follow.
-		float yBottomAnchorr = anchorHeightOffsetToBottomScreen ? (gameCamera.orthographicSize + heightOffset) : heightOffset;
-		float finalYAnchor = yBottomAnchorr;
-		yBottomAnchor = yBottomAnchorr - worldDimensions.y * 0.5f;
+		float baseYAnchor = anchorHeightOffsetToBottomScreen ? (gameCamera.orthographicSize + heightOffset) : heightOffset;
+		float finalYAnchor = baseYAnchor;
+		yBottomAnchor = baseYAnchor - worldDimensions.y * 0.5f;
 		// FOLLOW PLAYER.
 		if(player.transform.position.y > finalYAnchor + followPlayerYRange) {
 			finalYAnchor = player.transform.position.y - followPlayerYRange;

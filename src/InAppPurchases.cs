@@ -56,7 +56,7 @@ public class InAppPurchases : MonoBehaviour, IStoreListener {
 	public void OnInitializeFailed(InitializationFailureReason error) {
 		storeReady = false;
 	}
-	public void OnPurchaseFailed(Product i, PurchaseFailureReason p) {
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason) {
 		purchasing = false;
 	}
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args) {

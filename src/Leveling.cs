@@ -108,10 +108,10 @@ public class Leveling : MonoBehaviour
     /// </summary>
     public int candyRequirement(int AtLevel)
     {
-        int ld = Mathf.Clamp(AtLevel, 1, maxLevel);
+        int clampedLevel = Mathf.Clamp(AtLevel, 1, maxLevel);
 
-        return ld + Mathf.RoundToInt(ld * 1.5f) 
-                  + Mathf.RoundToInt(Mathf.Pow(ld * 0.25f, 2));
+        return clampedLevel + Mathf.RoundToInt(clampedLevel * 1.5f) 
+                  + Mathf.RoundToInt(Mathf.Pow(clampedLevel * 0.25f, 2));
     }
 
 

@@ -77,15 +77,15 @@ public class SaveManager : MonoBehaviour {
 					decryptedSave = Crypto.jumbler_v1(decryptedSave, Crypto.secretKey());
 				}
 				JSONObject j = new JSONObject(decryptedSave, -2, false, false);
-				string staticHash;
+				string storedHash;
                 // A missing hash or one not 32 characters long counts as corrupted.
                 if(j.HasField("hash") && j["hash"].str.Length == 32){
-					staticHash = string.Copy(j["hash"].str);
+					storedHash = string.Copy(j["hash"].str);
 					// Put the key back in place of the stored checksum so the MD5 is taken over
 					// the same text that was hashed on save.
 					j["hash"].str = hashKey()+" -jj- ";
 					
-					if(Crypto.Md5Sum(j.Print(false)) == staticHash){
+					if(Crypto.Md5Sum(j.Print(false)) == storedHash){
 						// Overwritten once verified so the checksum doesn't stay in the loaded
 						// object.
 						j["hash"].str = "x-x-x-x-x-x-x-x-x-x";

@@ -376,10 +376,10 @@ public class EndlessMode : MonoBehaviour {
                 new Vector3(projectedLeftPosition, player.grounding.verticalKill, 0f), Quaternion.identity) as GameObject;
             goPitHazard.transform.SetParent(entitiesLayer.transform, false);
 
-            PitHazard go_ = goPitHazard.GetComponent<PitHazard>();
-            go_.goalHeight = highestCorner + Random.Range(chunk.pitHazard.heightRange.x, chunk.pitHazard.heightRange.y);
-            go_.speed = Random.Range(chunk.pitHazard.speedRange.x, chunk.pitHazard.speedRange.y);
-            go_.triggerTime = Random.Range(chunk.pitHazard.triggerTimeRange.x, chunk.pitHazard.triggerTimeRange.y);
+            PitHazard pitHazardScript = goPitHazard.GetComponent<PitHazard>();
+            pitHazardScript.goalHeight = highestCorner + Random.Range(chunk.pitHazard.heightRange.x, chunk.pitHazard.heightRange.y);
+            pitHazardScript.speed = Random.Range(chunk.pitHazard.speedRange.x, chunk.pitHazard.speedRange.y);
+            pitHazardScript.triggerTime = Random.Range(chunk.pitHazard.triggerTimeRange.x, chunk.pitHazard.triggerTimeRange.y);
         }
     }
 
