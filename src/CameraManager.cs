@@ -53,7 +53,7 @@ public class CameraManager : MonoBehaviour
 		worldDimensions.y = gameCamera.ScreenToWorldPoint(new Vector3(0.0f, gameCamera.pixelHeight, 0.0f)).y - gameCamera.ScreenToWorldPoint(Vector3.zero).y;
 
 		// UPDATE CAM RES - APPLIES ON COMPUTER WHILE WINDOWED.
-		float fixedWorldWidth = Mathf.Max(minFixedWorldWidth, ((float) gameCamera.pixelWidth) / Mathf.Max(1.0f, (float) gameCamera.pixelHeight) * worldWidthMultiplier);
+		float fixedWorldWidth = Mathf.Max(minFixedWorldWidth, gameCamera.pixelWidth / Mathf.Max(1.0f, gameCamera.pixelHeight) * worldWidthMultiplier);
 		if(worldDimensions.x != fixedWorldWidth) {
 			// WORLD WIDTH MULTIPLIER NEEDS TO BE SCALED PROPORTIONATELY W/ ORTHO TO MAINT.
 			float normalizedWorldWidth = gameCamera.orthographicSize / worldDimensions.x;

@@ -44,7 +44,7 @@ public class Crypto : MonoBehaviour {
 				state = (state + ((byte)passwordChars[index] + (i ^ state)));
 			}
 			
-			result[i] = (byte)((byte)((byte)result[i]) ^ state);
+			result[i] = (byte)(result[i] ^ state);
 		}
 		
 		return System.Text.Encoding.Default.GetString(result);

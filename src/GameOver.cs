@@ -77,7 +77,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 				leveling.b_fillBarImage.fillAmount = UnityEngine.Mathf.SmoothStep(.025f, x, levelbarFillDelta / levelbarFillTime);
 				// The counter is capped at cache_reqCandy, so it reads "300 / 300" rather than
 				// showing more candy than the level needs.
-				int candyUI = (int)(UnityEngine.Mathf.SmoothStep(0, UnityEngine.Mathf.Min(cache_reqCandy, attributes.candy), (float)levelbarFillDelta / levelbarFillTime));
+				int candyUI = (int)(UnityEngine.Mathf.SmoothStep(0, UnityEngine.Mathf.Min(cache_reqCandy, attributes.candy), levelbarFillDelta / levelbarFillTime));
 				leveling.b_xpText.text = candyUI.ToString("n0") + " / " + cache_reqCandy.ToString("n0");
 				levelPointSoundOffsetDelta += UnityEngine.Time.unscaledDeltaTime;
 				// A tick sounds at most once per levelPointSoundOffsetTime, and only when the

@@ -170,7 +170,7 @@ public class PlayerController : MonoBehaviour
 	{
 		// Probe circle is centred half a radius below the body and has the full radius, so it
 		// reaches half a radius past the bottom of the collider.
-		grounding.grounded = (bool) Physics2D.OverlapCircle(transform.position - new Vector3(0.0f, circleCollider.radius - circleCollider.radius * 0.5f, 0.0f), circleCollider.radius, grounding.groundMask);
+		grounding.grounded = Physics2D.OverlapCircle(transform.position - new Vector3(0.0f, circleCollider.radius - circleCollider.radius * 0.5f, 0.0f), circleCollider.radius, grounding.groundMask);
 		if(grounding.grounded && grounding.groundObject != collision.gameObject) {
 			grounding.groundObject = collision.gameObject;
 			grounding.groundObjectPrevPos = collision.gameObject.transform.position;

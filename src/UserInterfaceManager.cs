@@ -178,7 +178,7 @@ public class UserInterfaceManager : MonoBehaviour
 			gameTimeSpan += new TimeSpan((long)(TimeSpan.TicksPerSecond * Time.deltaTime));
 		}
 		
-		 Vector2 newScreenResolution = new Vector2(   (float)gameCamera.pixelWidth ,    (float)gameCamera.pixelHeight);
+		 Vector2 newScreenResolution = new Vector2(gameCamera.pixelWidth, gameCamera.pixelHeight);
 		 if (cacheScreenResolution != newScreenResolution)
 		{
 			screenUpdated = false;
