@@ -64,7 +64,7 @@ public class YetiAnimation : MonoBehaviour
 		/// <summary>
 		/// Copies values, not references, so this group keeps the pose even after the source moves.
 		/// </summary>
-		public void copyTransform(YetiAnimation.TransformGroup tg)
+		public void copyTransform(TransformGroup tg)
 		{
 			for (int i = 0; i < list.Length; i++)
 			{
@@ -73,16 +73,16 @@ public class YetiAnimation : MonoBehaviour
 			}
 		}
 	}
-	public YetiAnimation.TransformGroup yeti;
-	public YetiAnimation.TransformGroup uprightCache;
-	public YetiAnimation.TransformGroup crouchingCache;
-	public YetiAnimation.TransformGroup glidingCache;
-	public YetiAnimation.TransformGroup landingCache;
-	public YetiAnimation.TransformGroup prevTransformGroupCache;
+	public TransformGroup yeti;
+	public TransformGroup uprightCache;
+	public TransformGroup crouchingCache;
+	public TransformGroup glidingCache;
+	public TransformGroup landingCache;
+	public TransformGroup prevTransformGroupCache;
 	public Material eyeMaterial;
 	public SpriteRenderer eyeSprite;
 	private PlayerController player;
-	private YetiAnimation.AnimationState currentState = YetiAnimation.AnimationState.ToUpright;
+	private AnimationState currentState = AnimationState.ToUpright;
 	private float animationDelta;
 	/// <summary>
 	/// Starts at 1, matching the eye value set in Awake.
@@ -109,7 +109,7 @@ public class YetiAnimation : MonoBehaviour
 		prevTransformGroupCache.copyTransform(uprightCache);
 	}
 
-	public void update(YetiAnimation.AnimationState animationState, float ratio)
+	public void update(AnimationState animationState, float ratio)
 	{
 		// On a state change the current pose and eye value become the new start point and ratio is
 		// forced to 0, so switching mid-blend continues from where the body is instead of
@@ -127,21 +127,21 @@ public class YetiAnimation : MonoBehaviour
 		}
 		switch (animationState)
 		{
-			case YetiAnimation.AnimationState.ToCrouching:
+			case AnimationState.ToCrouching:
 				applySmoothStep(yeti.list, prevTransformGroupCache.list, crouchingCache.list, ratio);
 				// Crouching and landing ease the eyes to 0, gliding and upright to 1, starting
 				// from the eye value captured at the last state change.
 				eyeMaterial.SetFloat(tex2swipeId, Mathf.SmoothStep(prevEyeSwipe, 0.0f, ratio));
 				break;
-			case YetiAnimation.AnimationState.ToGliding:
+			case AnimationState.ToGliding:
 				applySmoothStep(yeti.list, prevTransformGroupCache.list, glidingCache.list, ratio);
 				eyeMaterial.SetFloat(tex2swipeId, Mathf.SmoothStep(prevEyeSwipe, 1.0f, ratio));
 				break;
-			case YetiAnimation.AnimationState.ToLanding:
+			case AnimationState.ToLanding:
 				applySmoothStep(yeti.list, prevTransformGroupCache.list, landingCache.list, ratio);
 				eyeMaterial.SetFloat(tex2swipeId, Mathf.SmoothStep(prevEyeSwipe, 0.0f, ratio));
 				break;
-			case YetiAnimation.AnimationState.ToUpright:
+			case AnimationState.ToUpright:
 				applySmoothStep(yeti.list, prevTransformGroupCache.list, uprightCache.list, ratio);
 				eyeMaterial.SetFloat(tex2swipeId, Mathf.SmoothStep(prevEyeSwipe, 1.0f, ratio));
 				break;
