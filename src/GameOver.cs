@@ -1,21 +1,26 @@
-public class GameOver : UnityEngine.MonoBehaviour
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Analytics;
+using UnityEngine.UI;
+
+public class GameOver : MonoBehaviour
 {
 	public AnimHelper a_intro;
-	public UnityEngine.UI.Text scoreText;
-	public UnityEngine.UI.Text bestScoreText;
-	public UnityEngine.UI.Text descriptionText;
+	public Text scoreText;
+	public Text bestScoreText;
+	public Text descriptionText;
 	public TextBing bestScoreTextBing;
 	public SpriteSquishy bestScoreSquishy;
 	public SpriteShine bestScoreImageShine;
-	public UnityEngine.AudioSource levelPointAudioSource;
+	public AudioSource levelPointAudioSource;
 	public float skipRestTime = 0.5f;
 	public float levelbarFillTime = 1;
 	public float levelUpPostDelayTime = 0.5f;
 	public float levelPointSoundOffsetTime = 0.02f;
-	public UnityEngine.Vector2 levelPointPitchRange = new UnityEngine.Vector2(0.7f, 2);
+	public Vector2 levelPointPitchRange = new Vector2(0.7f, 2);
 	public float gameOverSoundEffectsVolume = -3;
 	public float gameOverSoundEffectsVolumeFadeTime = 3;
-	UnityEngine.GameObject o_ui;
+	GameObject o_ui;
 	
 	Leveling leveling;
 	Attributes attributes;
@@ -66,20 +71,20 @@ public class GameOver : UnityEngine.MonoBehaviour
 	{
 		if (o_ui.activeInHierarchy)
 		{
-			skipRestDelta += UnityEngine.Time.unscaledDeltaTime;
+			skipRestDelta += Time.unscaledDeltaTime;
 			if (updateLevelBanner && !levelUpDone)
 			{
-				levelbarFillDelta = UnityEngine.Mathf.Min(levelbarFillTime, levelbarFillDelta + UnityEngine.Time.unscaledDeltaTime);
+				levelbarFillDelta = Mathf.Min(levelbarFillTime, levelbarFillDelta + Time.unscaledDeltaTime);
 				// The bar fills toward at most .973 of its width, scaled by how much of the
 				// requirement was earned. For example, 150 of 300 candy targets about 0.49. A
 				// score above the requirement gives a ratio over 1, and Lerp clamps it.
-				float x = UnityEngine.Mathf.Lerp(0, .973f, (float)attributes.candy / cache_reqCandy);
-				leveling.b_fillBarImage.fillAmount = UnityEngine.Mathf.SmoothStep(.025f, x, levelbarFillDelta / levelbarFillTime);
+				float x = Mathf.Lerp(0, .973f, (float)attributes.candy / cache_reqCandy);
+				leveling.b_fillBarImage.fillAmount = Mathf.SmoothStep(.025f, x, levelbarFillDelta / levelbarFillTime);
 				// The counter is capped at cache_reqCandy, so it reads "300 / 300" rather than
 				// showing more candy than the level needs.
-				int candyUI = (int)(UnityEngine.Mathf.SmoothStep(0, UnityEngine.Mathf.Min(cache_reqCandy, attributes.candy), levelbarFillDelta / levelbarFillTime));
+				int candyUI = (int)(Mathf.SmoothStep(0, Mathf.Min(cache_reqCandy, attributes.candy), levelbarFillDelta / levelbarFillTime));
 				leveling.b_xpText.text = candyUI.ToString("n0") + " / " + cache_reqCandy.ToString("n0");
-				levelPointSoundOffsetDelta += UnityEngine.Time.unscaledDeltaTime;
+				levelPointSoundOffsetDelta += Time.unscaledDeltaTime;
 				// A tick sounds at most once per levelPointSoundOffsetTime, and only when the
 				// shown count has gone up. This stops rapid repeats while the counter is climbing
 				// slowly.
@@ -91,7 +96,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 						levelPointSoundOffsetDelta = 0;
 						// The pitch rises with fill progress scaled by the earned fraction, so a
 						// partial fill ends at a lower pitch than a full level-up.
-						levelPointAudioSource.pitch = UnityEngine.Mathf.Lerp(levelPointPitchRange.x, levelPointPitchRange.y, (levelbarFillDelta * UnityEngine.Mathf.Lerp(0, 1, (float)attributes.candy / (float)cache_reqCandy)) / levelbarFillTime);
+						levelPointAudioSource.pitch = Mathf.Lerp(levelPointPitchRange.x, levelPointPitchRange.y, (levelbarFillDelta * Mathf.Lerp(0, 1, (float)attributes.candy / (float)cache_reqCandy)) / levelbarFillTime);
 						levelPointAudioSource.Play();
 					}
 				}
@@ -111,7 +116,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 			}
 			if (levelUpPostDelayStart)
 			{
-				levelUpPostDelayDelta += UnityEngine.Time.unscaledDeltaTime;
+				levelUpPostDelayDelta += Time.unscaledDeltaTime;
 				if (levelUpPostDelayDelta >= levelUpPostDelayTime)
 				{
 					// At most one level-up tutorial prompt is ever shown. While it is open,
@@ -160,8 +165,8 @@ public class GameOver : UnityEngine.MonoBehaviour
 			}
 			if (attributes.candy >= cache_reqCandy)
 			{
-				leveling.b_fillBarShineSwipeDelta += UnityEngine.Time.unscaledDeltaTime;
-				leveling.b_fillBarShineMaterial.SetFloat(leveling.b_fillBarShineMaterialSwipeId, UnityEngine.Mathf.SmoothStep(0, 1, leveling.b_fillBarShineSwipeDelta / leveling.b_fillBarShineSwipeTime));
+				leveling.b_fillBarShineSwipeDelta += Time.unscaledDeltaTime;
+				leveling.b_fillBarShineMaterial.SetFloat(leveling.b_fillBarShineMaterialSwipeId, Mathf.SmoothStep(0, 1, leveling.b_fillBarShineSwipeDelta / leveling.b_fillBarShineSwipeTime));
 				if (leveling.b_fillBarShineSwipeDelta >= leveling.b_fillBarShineSwipeTime)
 				{
 					leveling.b_fillBarShineSwipeDelta = 0;
@@ -169,8 +174,8 @@ public class GameOver : UnityEngine.MonoBehaviour
 			}
 			if (gameOverSoundEffectsVolumeFadeDelta < gameOverSoundEffectsVolumeFadeTime)
 			{
-				gameOverSoundEffectsVolumeFadeDelta += UnityEngine.Time.unscaledDeltaTime;
-				Pipesession.instance.audioMixer.SetFloat("Effects_Volume", UnityEngine.Mathf.SmoothStep(0, gameOverSoundEffectsVolume, gameOverSoundEffectsVolumeFadeDelta / gameOverSoundEffectsVolumeFadeTime));
+				gameOverSoundEffectsVolumeFadeDelta += Time.unscaledDeltaTime;
+				Pipesession.instance.audioMixer.SetFloat("Effects_Volume", Mathf.SmoothStep(0, gameOverSoundEffectsVolume, gameOverSoundEffectsVolumeFadeDelta / gameOverSoundEffectsVolumeFadeTime));
 			}
 		}
 	}
@@ -183,7 +188,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 			return;
 		offerOffered = true;
 		bool promoRoulette = false;
-		bool adIsReady = UnityEngine.Advertisements.Advertisement.IsReady();
+		bool adIsReady = Advertisement.IsReady();
 		// A level-up always leads to the roulette offer when an ad is ready. Otherwise the
 		// roulette offer is checked first, and the forced ad comes after it.
 		if (attributes.candy >= cache_reqCandy)
@@ -206,7 +211,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 					offerManager.ad_roulette.lastTime = System.DateTime.Now.Date;
 					offerManager.ad_roulette.offerIterator = 5;
 					Pipesession.instance.inventory.get(Inventory.ItemName.Anal_AdsWatched)._int++;
-					UnityEngine.Analytics.Analytics.CustomEvent("ad", new System.Collections.Generic.Dictionary<string, object>(){
+					Analytics.CustomEvent("ad", new System.Collections.Generic.Dictionary<string, object>(){
 						{"opted", -1}, {"total", Pipesession.instance.inventory.get(Inventory.ItemName.Anal_AdsWatched)._int}
 					});
 				}, () =>
@@ -237,13 +242,13 @@ public class GameOver : UnityEngine.MonoBehaviour
 				offerManager.ad_roulette.lastTime = System.DateTime.Now.Date;
 				offerManager.ad_roulette.offerIterator = 0;
 				Pipesession.instance.inventory.get(Inventory.ItemName.Anal_AdsWatched)._int++;
-				UnityEngine.Analytics.Analytics.CustomEvent("ad", new System.Collections.Generic.Dictionary<string, object>(){
+				Analytics.CustomEvent("ad", new System.Collections.Generic.Dictionary<string, object>(){
 					{"opted", 1}, {"total", Pipesession.instance.inventory.get(Inventory.ItemName.Anal_AdsWatched)._int}
 				});
 			}, () =>
 			{
 				allowedToSkip = true;
-				UnityEngine.Analytics.Analytics.CustomEvent("ad", new System.Collections.Generic.Dictionary<string, object>(){
+				Analytics.CustomEvent("ad", new System.Collections.Generic.Dictionary<string, object>(){
 					{"opted", 0}, {"total", Pipesession.instance.inventory.get(Inventory.ItemName.Anal_AdsWatched)._int}
 				});
 			});
@@ -311,7 +316,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 		// The rank is clamped to maxRank - 1 because ranks[c_rank] is indexed here, so a stored
 		// rank of maxRank would run past the table. The clamped value is also what the banner
 		// shows first and what the later rank-change check compares against.
-		c_rank = UnityEngine.Mathf.Clamp((int)career.rank.Value, 0, leveling.maxRank - 1);
+		c_rank = Mathf.Clamp((int)career.rank.Value, 0, leveling.maxRank - 1);
 		if (attributes.candy >= leveling.ranks[c_rank].minScore)
 		{
 			if ((int)career.rankTargetStreak.Value < 0)
@@ -325,7 +330,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 			// A miss drops the streak to zero when the player was on a winning streak, or when the
 			// score still clears the rank below. So a near miss never builds toward a demotion; it
 			// only restarts the count at -1.
-			if ((int)career.rankTargetStreak.Value > 0 || attributes.candy >= leveling.ranks[UnityEngine.Mathf.Max(0, c_rank - 1)].minScore)
+			if ((int)career.rankTargetStreak.Value > 0 || attributes.candy >= leveling.ranks[Mathf.Max(0, c_rank - 1)].minScore)
 			{
 				career.rankTargetStreak.Value = 0;
 			}
@@ -333,12 +338,12 @@ public class GameOver : UnityEngine.MonoBehaviour
 		}
 		if (career.rankTargetStreak.Value >= leveling.rankUpMinStreak)
 		{
-			career.rank.Value = UnityEngine.Mathf.Min(career.rank.Value + 1, leveling.maxRank);
+			career.rank.Value = Mathf.Min(career.rank.Value + 1, leveling.maxRank);
 			career.rankTargetStreak.Value = 0;
 		}
-		else if (career.rankTargetStreak.Value < 0 && UnityEngine.Mathf.Abs(career.rankTargetStreak.Value) >= leveling.rankDownMinStreak)
+		else if (career.rankTargetStreak.Value < 0 && Mathf.Abs(career.rankTargetStreak.Value) >= leveling.rankDownMinStreak)
 		{
-			career.rank.Value = UnityEngine.Mathf.Max(0, career.rank.Value - 1);
+			career.rank.Value = Mathf.Max(0, career.rank.Value - 1);
 			career.rankTargetStreak.Value = 0;
 		}
 		if (attributes.candy > (int)career.highScore.Value)
@@ -357,7 +362,7 @@ public class GameOver : UnityEngine.MonoBehaviour
 		inventory.get(Inventory.ItemName.SuperMagnet)._date -= attributes.magnetTimeSpan;
 		inventory.get(Inventory.ItemName.ExtraEnergy)._date -= attributes.energyTimeSpan;
 		inventory.get(Inventory.ItemName.MultiplierBooster)._date -= attributes.multiplierTimeSpan;
-		inventory.get(Inventory.ItemName.ShieldProtection)._int -= UnityEngine.Mathf.Max(0, attributes.maxShield - attributes.shields);
+		inventory.get(Inventory.ItemName.ShieldProtection)._int -= Mathf.Max(0, attributes.maxShield - attributes.shields);
 		attributes.magnetTimeSpan = new System.TimeSpan();
 		attributes.energyTimeSpan = new System.TimeSpan();
 		attributes.multiplierTimeSpan = new System.TimeSpan();
@@ -395,13 +400,13 @@ public class GameOver : UnityEngine.MonoBehaviour
 			Pipesession.instance.achievements.unlockAchievement(Pipesession.instance.achievements.reachedLevel20);
 		}
 		Pipesession.instance.inventory.get(Inventory.ItemName.Anal_GamesPlayed)._int++;
-		UnityEngine.Analytics.Analytics.CustomEvent("gameOver", new System.Collections.Generic.Dictionary<string, object>(){
+		Analytics.CustomEvent("gameOver", new System.Collections.Generic.Dictionary<string, object>(){
 			{"score", attributes.candy}, {"win", (int)career.level.Value > c_level}, {"level", c_level}, {"totalSec", Pipeline.instance.uiManager.gameTimeSpan.TotalSeconds}, {"games", Pipesession.instance.inventory.get(Inventory.ItemName.Anal_GamesPlayed)._int}
 		});
 		Pipeline.instance.saveManager.save();
 		if (Pipesession.instance.settings.vibration.Value)
 		{
-			UnityEngine.Handheld.Vibrate();
+			Handheld.Vibrate();
 		}
 	}
 	
