@@ -7,7 +7,7 @@ using UnityEngine.SocialPlatforms;
 using Xunit;
 using static Play;
 
-// One short test a job of the game (shared/JOBS.md), through the example's scene.
+// One short test for each thing the game sets out to do, through the example's scene.
 public class JobTests
 {
 	[Fact]

@@ -6,7 +6,7 @@ using UnityEngine.Advertisements;
 using Xunit;
 using static Play;
 
-// The rules, branches and error paths that the jobs rest on.
+// The rules, branches and error paths that the game rests on.
 public class RuleTests
 {
 	[Fact]
